@@ -194,11 +194,12 @@ public class Game : MonoBehaviour
         // Despite the name this is two thirds of inkwidth, the distance a new tile sits from its
         // parent.
         float inkwidthhalf = inkwidth * 2f / 3f;
-        int index = Random.Range(0, inkplot.Length);
-        // Retries until the point lies on the board and, when dontKill is set, clear of the
-        // player; if no direction fits, this loop does not end.
+        int index;
+        // Retries, with a list picked anew each time, until the point lies on the board and, when
+        // dontKill is set, clear of the player.
         while (true)
         {
+            index = Random.Range(0, inkplot.Length);
             int plotIndex = nonUniform(0, inkplot[index].Count);
             float refx = inkplot[index][plotIndex].GetComponent<RectTransform>().position.x;
             float refy = inkplot[index][plotIndex].GetComponent<RectTransform>().position.y;
@@ -364,9 +365,8 @@ public class Game : MonoBehaviour
         if (timeElapsed > creationTime)
         {
             timeElapsed -= creationTime;
-            // Unity's int Random.Range excludes its upper bound, so this makes 1 to maxPlot-1
-            // tiles; with maxPlot 2 it is always one.
-            for (int numPlot = Random.Range(1, maxPlot), x = 0; x < numPlot; x++)
+            // The int Random.Range excludes its upper bound, so this makes 1 to maxPlot tiles.
+            for (int numPlot = Random.Range(1, maxPlot + 1), x = 0; x < numPlot; x++)
             {
                 createRandomPlot();
             }
