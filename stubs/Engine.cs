@@ -122,14 +122,7 @@ namespace UnityEngine
         private static void call(Component behaviour, string method, params object[] args)
         {
             MethodInfo info = behaviour.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            try
-            {
-                info?.Invoke(behaviour, args.Length == 0 ? null : args);
-            }
-            catch (TargetInvocationException e)
-            {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException);
-            }
+            info?.Invoke(behaviour, args.Length == 0 ? null : args);
         }
     }
 }
