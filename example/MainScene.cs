@@ -45,9 +45,10 @@ public static class MainScene
         game.goldPrefab = tile("gold", 30);
         game.heartPrefab = place(new GameObject("heart", false), 0, 0, 30, 30);
         game.heartPrefab.AddComponent<Image>();
+        GameObject bubble = place(new GameObject("bubble", false), 0, 0, 10, 10);
+        bubble.AddComponent<Image>();
         game.bubblesPrefab = new GameObject("bubbles", false);
-        game.bubblesPrefab.AddComponent<Bubble>().bubblePrefab = place(new GameObject("bubble", false), 0, 0, 10, 10);
-        game.bubblesPrefab.GetComponent<Bubble>().bubblePrefab.AddComponent<Image>();
+        game.bubblesPrefab.AddComponent<Bubble>().bubblePrefab = bubble;
         game.inkSprites = new List<Sprite> { new Sprite() };
         game.startTileMaterial = new Material();
     }
