@@ -55,7 +55,8 @@ public class Game : MonoBehaviour
         audio = GetComponent<AudioSource>();
 
         // The larger board span divided by 10; ink spacing and the clean radius are both scaled
-        // from it.
+        // from it, so the edges are read first in case Player.Start has not run yet.
+        player.initEdges();
         playerwidthref = Mathf.Max(player.maxX - player.minX, Mathf.Abs(player.minY - player.maxY)) / 10;
     }
 

@@ -41,6 +41,13 @@ public class GameTests
         Assert.All(game.inkplot, list => Assert.Same(game.startTileMaterial, list[0].GetComponent<Image>().material));
         Assert.Equal(1, game.inkProgress.percentage);
         Assert.Equal(400, game.inkProgress.GetComponent<RectTransform>().sizeDelta.x);
+
+        // Game.Start before Player.Start still scales the clean radius from the board.
+        Engine.registerScene("Main", () => { MainScene.build(); Engine.components.Remove(game); Engine.components.Insert(0, game); });
+        Engine.load("Main");
+        game.createInkPlot(500, 270, 1, false);
+        game.clean();
+        Assert.Equal("1", game.cleantext.text);
     }
 
     [Fact]
