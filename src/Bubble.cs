@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Spreads bubbleCount children outward from the parent over time seconds, then destroys them and
-/// this component; init must run before the first Update.
+/// the object this component sits on; init must run before the first Update.
 /// </summary>
 public class Bubble : MonoBehaviour
 {
@@ -55,9 +55,8 @@ public class Bubble : MonoBehaviour
                 {
                     Destroy(bubble);
                 }
-                // Removes only this component, so Update stops; the object it sits on is left in
-                // place.
-                Destroy(this);
+                // Removes the object this component sits on, so no empty holder is left behind.
+                Destroy(gameObject);
             }
         }
     }

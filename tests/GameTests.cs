@@ -197,7 +197,7 @@ public class GameTests
         Assert.All(bubbles, bubble => Assert.InRange(Vector3.Distance(bubble.transform.position, player.rect.position), 20, 68));
         MainScene.frames(2);
         Assert.Empty(MainScene.objects("bubble"));
-        Assert.Null(Assert.Single(MainScene.objects("bubbles")).GetComponent<Bubble>());
+        Assert.Empty(MainScene.objects("bubbles"));
     }
 
     [Fact]
