@@ -96,10 +96,6 @@ public class Game : MonoBehaviour
 
     private void initInk()
     {
-        // Player.Start may not have run yet, so edges are read here before corner positions are
-        // picked.
-        player.initEdges();
-
         inkwidth = playerwidthref;
 
         inkplot = new List<GameObject>[startCount];
