@@ -188,9 +188,8 @@ public class Game : MonoBehaviour
     public void createRandomPlot()
     {
         float x, y;
-        // Despite the name this is two thirds of inkwidth, the distance a new tile sits from its
-        // parent.
-        float inkwidthhalf = inkwidth * 2f / 3f;
+        // Two thirds of inkwidth, the distance a new tile sits from its parent.
+        float parentDist = inkwidth * 2f / 3f;
         int index;
         // Retries, with a list picked anew each time, until the point lies on the board and, when
         // dontKill is set, clear of the player.
@@ -202,8 +201,8 @@ public class Game : MonoBehaviour
             float refy = inkplot[index][plotIndex].GetComponent<RectTransform>().position.y;
 
             float rand = Random.Range(0, 2f * Mathf.PI);
-            x = inkwidthhalf * Mathf.Sin(rand) + refx;
-            y = inkwidthhalf * Mathf.Cos(rand) + refy;
+            x = parentDist * Mathf.Sin(rand) + refx;
+            y = parentDist * Mathf.Cos(rand) + refy;
 
             if (x >= player.minX && x <= player.maxX && y >= player.maxY && y <= player.minY)
             {
