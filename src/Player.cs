@@ -109,11 +109,11 @@ public class Player : MonoBehaviour
             timeElapsed += Time.deltaTime;
             // One and a half cosine periods over the immune time, with alpha between minOpacity
             // and 1.
-            float limit = Mathf.Cos(1.5f * 2 * Mathf.PI * timeElapsed / invincibleTime);
+            float alpha = Mathf.Cos(1.5f * 2 * Mathf.PI * timeElapsed / invincibleTime);
 
-            limit = minOpacity + (1 - minOpacity) * Mathf.Abs(limit);
+            alpha = minOpacity + (1 - minOpacity) * Mathf.Abs(alpha);
 
-            image.color = new Color(image.color.r, image.color.g, image.color.b, limit);
+            image.color = new Color(image.color.r, image.color.g, image.color.b, alpha);
         }
     }
 
